@@ -43,15 +43,15 @@ public class Bird : MonoBehaviour {
         }
     }
 
-    public void OnCollisionEnter2D(Collision2D collider) {
-        if (collider.gameObject.tag == "Obstacle" || collider.gameObject.tag == "Ground") {
+    public void OnCollisionEnter2D(Collision2D collision) {
+        if (collision.gameObject.tag == "Obstacle" || collision.gameObject.tag == "Ground") {
             Die();
         }
     }
 
-    public void OnTriggerEnter2D(Collider2D collision) {
+    public void OnTriggerEnter2D(Collider2D collider) {
         // Checkpoints add no score while scrolling is paused.
-        if( collision.name == "Checkpoint" && !Game.Instance.ScrollingPaused ) {
+        if( collider.name == "Checkpoint" && !Game.Instance.ScrollingPaused ) {
             Singleton<SoundPlayer>.Get.AudioSource.PlayOneShot(soundCheckpoint);
             Game.Instance.IncrementScore();
         }
