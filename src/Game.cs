@@ -40,7 +40,7 @@ public class Game : MonoBehaviour
     private void InitPanels()
     {
         panelTitle.SetActive(true);
-        panelStage.gameObject.SetActive(false);
+        panelStage.SetActive(false);
         panelGameOver.SetActive(false);
     }
 

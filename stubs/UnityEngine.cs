@@ -35,7 +35,6 @@ public class GameObject : Object
         AddComponent<Transform>();
     }
 
-    public GameObject gameObject => this;
     public Transform transform => (Transform)components[0];
     public bool activeSelf => _active;
     public bool activeInHierarchy => _active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
